@@ -1,0 +1,9 @@
+using System.Drawing;
+
+namespace CALSANOR.Render3D
+{
+    public interface ILighting
+    {
+        Color VertexColour( ref Vertex vertex, Color baseColour );
+    }
+}
