@@ -3,12 +3,34 @@ namespace CALSANOR.Render3D
 {
 	using System.Windows.Forms;
 	using System.Drawing;
+	using System.IO;
+	using System.Reflection;
 
 	public class Render : Control
 	{
 		IEntity entity;
 		Lighting lighting;
 		IRenderer renderer;
+
+		/// <summary>
+		/// Loads the renderer plug-in from the assembly at rendererPath and views the origin from behind and above.
+		/// </summary>
+		public Render(string rendererPath, string rendererClassName)
+		{
+			InitializeComponent();
+
+			// The path may be written with Windows separators
+			Assembly rendererAssembly = Assembly.LoadFrom(rendererPath.Replace('\\', Path.DirectorySeparatorChar));
+			renderer = rendererAssembly.CreateInstance(rendererClassName) as IRenderer;
+
+			projection = new Matrix3D();
+			lighting = new Lighting();
+			light = lighting.Add(new Vertex(-20, 30, -20));
+			eye = new Vector(0, 5, -6);
+			target = new Vector(0, 0, 0);
+			worldUp = new Vector(0, 1, 0);
+		}
+
 		protected override void Dispose( bool disposing )
 		{
 			base.Dispose( disposing );

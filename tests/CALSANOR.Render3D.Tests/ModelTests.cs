@@ -1,0 +1,32 @@
+using System.Drawing;
+using System.IO;
+using System.Xml;
+using CALSANOR.Render3D;
+using Xunit;
+
+namespace CALSANOR.Render3D.Tests
+{
+	public class ModelTests
+	{
+		[Fact]
+		public void RenderDataReadsVerticesAndColouredPrimitivesIntoAnEntity()
+		{
+			const string xml = "<RenderData>"
+				+ "<Vertex><x>0</x><y>1</y><z>2</z></Vertex><Vertex><x>3</x><y>4</y><z>5</z></Vertex>"
+				+ "<Vertex><x>-1</x><y>0.5</y><z>0</z></Vertex>"
+				+ "<Primitive><colour>-65536</colour><Index>0</Index><Index>1</Index><Index>2</Index></Primitive>"
+				+ "<Primitive><Index>2</Index><Index>0</Index></Primitive>"
+				+ "</RenderData>";
+			var data = new RenderData();
+			data.ReadXml(new XmlTextReader(new StringReader(xml)));
+			Entity entity = data.CreateEntity();
+
+			Assert.Equal(3, entity.Vertices.Length);
+			Matrix3DTests.AssertVector(-1, 0.5f, 0, entity.Vertices[2].vector);
+			Assert.Equal(new[] { 0, 1, 2 }, entity[0].Indices);
+			Assert.Equal(Color.Red.ToArgb(), entity[0].Colour.ToArgb());
+			Assert.Equal(new[] { 2, 0 }, entity[1].Indices);
+			Assert.Equal(Color.Black.ToArgb(), entity[1].Colour.ToArgb());
+		}
+	}
+}
