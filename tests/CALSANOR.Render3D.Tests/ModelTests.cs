@@ -1,5 +1,6 @@
 using System.Drawing;
 using System.IO;
+using System.Windows.Forms;
 using System.Xml;
 using CALSANOR.Render3D;
 using Xunit;
@@ -27,6 +28,21 @@ namespace CALSANOR.Render3D.Tests
 			Assert.Equal(Color.Red.ToArgb(), entity[0].Colour.ToArgb());
 			Assert.Equal(new[] { 2, 0 }, entity[1].Indices);
 			Assert.Equal(Color.Black.ToArgb(), entity[1].Colour.ToArgb());
+		}
+
+		[Fact]
+		public void LeftSlidesAndRollsTheShipAndUnmappedKeysAreNotHandled()
+		{
+			var user = new User();
+			IUserEventHandler handler = user.EventHandler;
+			Assert.False(handler.OnKeyDown(new KeyEventArgs(Keys.A)));
+			Assert.True(handler.OnKeyDown(new KeyEventArgs(Keys.Left)));
+			for (int i = 0; i < 5; i++)
+				user.Tick();
+			Assert.True(user.WorldPosition.x < 0);
+			var rightWing = new Vector(1, 0, 0);
+			user.rotate.TransformVector(ref rightWing);
+			Assert.True(rightWing.y > 0);	// banked to the left
 		}
 	}
 }

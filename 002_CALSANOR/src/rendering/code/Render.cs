@@ -106,6 +106,12 @@ namespace CALSANOR.Render3D
 			if (eventHandler != null)
 				eventHandler.OnKeyUp(e);
 		}
+		// The arrow keys steer the entity rather than move the focus
+		protected override bool IsInputKey(Keys keyData)
+		{
+			return (keyData == Keys.Up) || (keyData == Keys.Down) || (keyData == Keys.Left) || (keyData == Keys.Right)
+				|| base.IsInputKey(keyData);
+		}
 
 		private IUserEventHandler eventHandler;
 		public IEntity Entity
