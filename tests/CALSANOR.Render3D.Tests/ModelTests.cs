@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
@@ -28,6 +29,24 @@ namespace CALSANOR.Render3D.Tests
 			Assert.Equal(Color.Red.ToArgb(), entity[0].Colour.ToArgb());
 			Assert.Equal(new[] { 2, 0 }, entity[1].Indices);
 			Assert.Equal(Color.Black.ToArgb(), entity[1].Colour.ToArgb());
+		}
+
+		[Fact]
+		public void VertexNormalsAreTheUnitSumOfTheFaceNormalsAroundThem()
+		{
+			// A corner cut from a cube at the origin, its faces wound clockwise from outside; the normals start stale
+			var shape = new PrimitiveCollection();
+			for (int i = 0; i < 4; i++)
+				shape.vertices.Add(new Vertex(i == 1 ? 1 : 0, i == 2 ? 1 : 0, i == 3 ? 1 : 0, 0, 7, 0, 0, 0));
+			foreach (int[] face in new[] { new[] { 0, 2, 1 }, new[] { 0, 3, 2 }, new[] { 0, 1, 3 }, new[] { 1, 2, 3 } })
+				shape.primitives.Add(new Primitive(face, Color.White));
+
+			float corner = -1 / (float)Math.Sqrt(3);
+			for (int call = 0; call < 2; call++)
+			{
+				shape.CalculateVertexNormals();
+				Matrix3DTests.AssertVector(corner, corner, corner, shape.Vertices[0].normal);
+			}
 		}
 
 		[Fact]

@@ -105,25 +105,37 @@ namespace CALSANOR.Render3D
 
 		protected internal void AdjustVertexNormal(int index, ref Vector normal)
 		{
-			Vertices[index].normal = Vector.CrossProduct(Vertices[index].normal, normal);
+			var vertex = (Vertex)vertices[index];
+			vertex.normal = vertex.normal + normal;
+			vertices[index] = vertex;
 		}
 
 		public void CalculateVertexNormals(Tesselator.Triangle[] triangles)
 		{
 			// Reset normals
-			foreach (Vertex vertex in vertices)
+			Vertex[] vertexArray = Vertices;
+			for (int i = 0; i < vertexArray.Length; i++)
 			{
-				Vector normal = vertex.normal;
-				normal.Reset();
+				vertexArray[i].normal.Reset();
+				vertices[i] = vertexArray[i];
 			}
 
 			for (int i=0; i < triangles.Length; i++)
 			{
 				Tesselator.Triangle triangle = triangles[i];
+				triangle.Normalise(ref vertexArray);
 				// Adjust the vertex normals by the surface normal
 				AdjustVertexNormal(triangle.i1, ref triangle.normal);
 				AdjustVertexNormal(triangle.i2, ref triangle.normal);
 				AdjustVertexNormal(triangle.i3, ref triangle.normal);
+			}
+
+			// Scale the sums to unit length
+			for (int i = 0; i < vertices.Count; i++)
+			{
+				var vertex = (Vertex)vertices[i];
+				vertex.normal = Vector.Normalise(vertex.normal);
+				vertices[i] = vertex;
 			}
 		}
 
