@@ -47,10 +47,15 @@ namespace CALSANOR.Render3D.Tests
 				shape.CalculateVertexNormals();
 				Matrix3DTests.AssertVector(corner, corner, corner, shape.Vertices[0].normal);
 			}
+
+			// Faces with no vertices yet give no triangles
+			var bare = new PrimitiveCollection();
+			bare.primitives.Add(new Primitive(new[] { 0, 1, 2 }, Color.White));
+			Assert.Empty(bare.Tesselate());
 		}
 
 		[Fact]
-		public void LeftSlidesAndRollsTheShipAndUnmappedKeysAreNotHandled()
+		public void LeftSlidesAndRollsTheShipUntilLetGoAndUnmappedKeysAreNotHandled()
 		{
 			var user = new User();
 			IUserEventHandler handler = user.EventHandler;
@@ -62,6 +67,12 @@ namespace CALSANOR.Render3D.Tests
 			var rightWing = new Vector(1, 0, 0);
 			user.rotate.TransformVector(ref rightWing);
 			Assert.True(rightWing.y > 0);	// banked to the left
+
+			// Let go while Shift is down: the slide dies away
+			Assert.True(handler.OnKeyUp(new KeyEventArgs(Keys.Left | Keys.Shift)));
+			for (int i = 0; i < 60; i++)
+				user.Tick();
+			Assert.True(Math.Abs(user.Inertia.x) < 0.01f);
 		}
 	}
 }

@@ -41,6 +41,24 @@ namespace CALSANOR.Render3D.Tests
 			Color colour = Color.FromArgb(200, 100, 0);
 			Assert.Equal(Color.FromArgb(100, 50, 0).ToArgb(), lighting.VertexColour(ref away, colour).ToArgb());
 			Assert.Equal(Color.FromArgb(255, 150, 0).ToArgb(), lighting.VertexColour(ref facing, colour).ToArgb());
+
+			// Transforming gives moved copies and leaves the set's own lights in place
+			var move = new Matrix3D();
+			move.Translate(0, 0, 5);
+			for (int call = 0; call < 2; call++)
+				Matrix3DTests.AssertVector(0, 0, -5, lighting.Transform(move).Lights[0].position.vector);
+			Matrix3DTests.AssertVector(0, 0, -10, lighting.Lights[0].position.vector);
+		}
+
+		[Fact]
+		public void AWeakChildStandsForItsTargetInTheNodeTreeAndForEvents()
+		{
+			Entity parent = Triangle(2, Color.Lime, false);
+			var user = new User();
+			parent.children.Add(new WeakReference(user));
+			Assert.Same(user, Assert.Single((parent as IRenderNode).Children));
+			Assert.Same(user, parent.EventHandler);
+			GC.KeepAlive(user);
 		}
 
 		// A triangle across the view axis at depth z, wound clockwise as the camera sees it unless reversed

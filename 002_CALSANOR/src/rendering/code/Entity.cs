@@ -76,9 +76,10 @@ namespace CALSANOR.Render3D
 				if (this is IUserEventHandler)
 					return this as IUserEventHandler;
 				// Check the child nodes for the same thing
-				foreach (IEntity child in children)
+				foreach (object child in children)
 				{
-					IUserEventHandler handler = child.EventHandler;
+					object entity = (child is WeakReference) ? (child as WeakReference).Target : child;
+					IUserEventHandler handler = (entity is IEntity) ? (entity as IEntity).EventHandler : null;
 					if (handler != null)
 						return handler;
 				}
@@ -131,7 +132,18 @@ namespace CALSANOR.Render3D
 
 		IRenderNode[] IRenderNode.Children
 		{
-			get { return children.ToArray(typeof(IRenderNode)) as IRenderNode[]; }
+			get
+			{
+				// Weak references stand for their live targets
+				var nodes = new ArrayList();
+				foreach (object child in children)
+				{
+					object node = (child is WeakReference) ? (child as WeakReference).Target : child;
+					if (node is IRenderNode)
+						nodes.Add(node);
+				}
+				return nodes.ToArray(typeof(IRenderNode)) as IRenderNode[];
+			}
 		}
 
 		Matrix3D IRenderNode.Transformation

@@ -29,8 +29,11 @@ namespace CALSANOR.Render3D
 		public Lighting Transform(Matrix3D matrix)
 		{
 			Light[] result = Lights;
-			foreach (Light light in result)
-				matrix.TransformVector(ref light.position.vector);
+			for (int i = 0; i < result.Length; i++)
+			{
+				result[i] = new Light(result[i].position);	// Leave this set's lights where they are
+				matrix.TransformVector(ref result[i].position.vector);
+			}
 			return new Lighting(result);
 		}
 

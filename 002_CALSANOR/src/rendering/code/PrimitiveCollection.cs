@@ -93,7 +93,7 @@ namespace CALSANOR.Render3D
 			int copyIndex = 0;
 			for (int i = 0; i < triangleList.Length; i++)
 			{
-				Tesselator.Triangle[] result = triangleList[i];
+				Tesselator.Triangle[] result = triangleList[i] ?? new Tesselator.Triangle[0];
 				Array.Copy(result, 0, triangles, copyIndex, result.Length);
 				copyIndex += result.Length;
 			}

@@ -115,9 +115,10 @@ namespace CALSANOR.Render3D
 		}
 		bool IUserEventHandler.OnKeyUp(KeyEventArgs e)
 		{
-			if (controlMap.ContainsKey(e.KeyData))
+			// A modifier pressed meanwhile must not keep the movement going
+			if (controlMap.ContainsKey(e.KeyCode))
 			{
-				movement -= (controlMap[e.KeyData] as MovementHandler);
+				movement -= (controlMap[e.KeyCode] as MovementHandler);
 				return true;
 			}
 			return false;
