@@ -51,14 +51,14 @@ namespace CALSANOR.Render3D
 			}
 
 			// Render children, clean up weak references first
-			var primitiveList = (children.Clone() as ArrayList);
-			for (int i = 0; i < primitiveList.Count; i++)
+			var childList = children.Clone() as ArrayList;
+			for (int i = 0; i < childList.Count; i++)
 			{
-				object entity = primitiveList[i];
+				object entity = childList[i];
 				if ((entity is WeakReference) && !(entity as WeakReference).IsAlive)
 					children.Remove(entity);
 			}
-			primitiveList = null;
+			childList = null;
 			for (int i = 0; i < children.Count; i++)
 			{
 				object entity = children[i];
@@ -96,10 +96,10 @@ namespace CALSANOR.Render3D
 		{
 			get
 			{
-				var temp = new Vector(0, 0, 0);
-				rotate.TransformVector(ref temp);
-				translate.TransformVector(ref temp);
-				return temp;
+				var position = new Vector(0, 0, 0);
+				rotate.TransformVector(ref position);
+				translate.TransformVector(ref position);
+				return position;
 			}
 		}
 

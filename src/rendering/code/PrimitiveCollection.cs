@@ -44,23 +44,23 @@ namespace CALSANOR.Render3D
 		{
 			get
 			{
-				var temp = new ArrayList();
+				var indexArrays = new ArrayList();
 				int totalLength = 0;
 				for (int i = 0; i < primitives.Count; i++)
 				{
 					var indices = (primitives[i] as IPrimitive).Indices;
-					temp.Add(indices);
+					indexArrays.Add(indices);
 					totalLength += indices.Length;
 				}
-				var indicesClone = new int[totalLength];
+				var allIndices = new int[totalLength];
 				int destinationIndex = 0;
-				for (int i = 0; i < temp.Count; i++)
+				for (int i = 0; i < indexArrays.Count; i++)
 				{
-					int[] indices = temp[i] as int[];
-					Array.Copy(indices, 0, indicesClone, destinationIndex, indices.Length);
+					int[] indices = indexArrays[i] as int[];
+					Array.Copy(indices, 0, allIndices, destinationIndex, indices.Length);
 					destinationIndex += indices.Length;
 				}
-				return indicesClone;
+				return allIndices;
 			}
 		}
 		public int Count
