@@ -31,8 +31,7 @@ namespace CALSANOR.Render3D
 
 		private void Accelerate(float x, float y, float z)
 		{
-			var diff = new Vertex(x, y, z);
-			var differences = new Vertex[] {diff};
+			var differences = new Vertex[] { new Vertex(x, y, z) };
 			rotate.TransformVertices(ref differences);
 			inertia.x += differences[0].x;
 			inertia.z += differences[0].z;
@@ -86,7 +85,7 @@ namespace CALSANOR.Render3D
 
 		#endregion
 
-		#region IEventHandler Members
+		#region IUserEventHandler Members
 		int lastX = 0;
 		bool IUserEventHandler.OnMouseMove(MouseEventArgs e)
 		{
