@@ -52,11 +52,7 @@ namespace CALSANOR.Render3D
 		}
 		protected internal static float[,] Translation(float x, float y, float z)
 		{
-			var result = new float[,] {
-				{ 1f, 0f, 0f, 0f },
-				{ 0f, 1f, 0f, 0f },
-				{ 0f, 0f, 1f, 0f },
-				{ 0f, 0f, 0f, 1f },	};
+			var result = Identity();
 			result[3, 0] = x;
 			result[3, 1] = y;
 			result[3, 2] = z;
